@@ -32,9 +32,8 @@ public class RotateAgain : MonoBehaviour, IDragHandler, IPointerUpHandler, IPoin
         card.dragging = true;
 
         float x = Mathf.Clamp(cardTransf.transform.localPosition.x + ((eventData.delta.x) * Time.deltaTime * card.dragSpeed), -card.maxHorizontalDistance, card.maxHorizontalDistance);
-        // y is read from this object's transform, while x comes from cardTransf; the drag is
-        // clamped to 180 units around the start height.
-        float y = Mathf.Clamp(transform.localPosition.y + ((eventData.delta.y) * Time.deltaTime * card.dragSpeed) / 8f, startPosition.y - 180, startPosition.y + 180);
+        // The drag is clamped to 180 units around the start height.
+        float y = Mathf.Clamp(cardTransf.transform.localPosition.y + ((eventData.delta.y) * Time.deltaTime * card.dragSpeed) / 8f, startPosition.y - 180, startPosition.y + 180);
 
         float currentOffset = cardTransf.transform.localEulerAngles.z;
         currentOffset = currentOffset > 180 ? currentOffset - 360 : currentOffset;
