@@ -42,7 +42,9 @@ namespace UnityEngine
 
         internal static void Wake()
         {
-            foreach (MonoBehaviour behaviour in loaded ? Live() : new List<MonoBehaviour>())
+            if (!loaded)
+                return;
+            foreach (MonoBehaviour behaviour in Live())
             {
                 if (!behaviour.awake)
                 {
