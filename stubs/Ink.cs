@@ -52,10 +52,10 @@ namespace Ink.Runtime
             while (position < lines.Count && (lines[position][0] == '*' || lines[position][0] == '+'))
             {
                 string choice = lines[position++];
-                int close = choice.IndexOf(']');
+                int open = choice.IndexOf('['), close = choice.IndexOf(']');
                 currentChoices.Add(new Choice
                 {
-                    text = choice.Substring(choice.IndexOf('[') + 1, close - choice.IndexOf('[') - 1),
+                    text = choice.Substring(open + 1, close - open - 1),
                     index = currentChoices.Count,
                     target = choice.Substring(choice.IndexOf("->", close) + 2).Trim()
                 });
