@@ -53,6 +53,7 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     public GameObject backText;
     public GameObject ghostClicker;
     bool canConfirm;
+    Coroutine answerMove;
     public CardEvent choiceConfirmed;
     public UnityEvent resetCard;
 
@@ -79,6 +80,7 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     {
         dragging = true;
         canTurn = false;
+        if (!inputEnabled) return;
         // Horizontal movement scales with delta, frame time and dragSpeed; vertical uses one
         // eighth of that and stays within maxVerticalDistance of the start height.
         var xTargetPosition = Mathf.Clamp(transform.localPosition.x + eventData.delta.x * Time.deltaTime * dragSpeed, -maxHorizontalDistance, maxHorizontalDistance);
@@ -103,12 +105,13 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
                 dir = 1 ;
             }
             lastDirection = dir;
-            // This starts a new coroutine on every drag event past the dead zone, so several can
-            // move the answer box at once.
-            StartCoroutine(ShowAnswers(dir));
+            // Each drag event stops the answer box's last coroutine, so only one moves it at a time.
+            if (answerMove != null) StopCoroutine(answerMove);
+            answerMove = StartCoroutine(ShowAnswers(dir));
         } else {
             canConfirm = false;
-            StartCoroutine(HideAnswers(lastDirection));
+            if (answerMove != null) StopCoroutine(answerMove);
+            answerMove = StartCoroutine(HideAnswers(lastDirection));
         }
     }
 
@@ -206,9 +209,9 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         // Settles toward the face currently showing: y 0 for the front, y 180 for the back.
         if(cardFront.activeInHierarchy)
         {
-            startR = Quaternion.Euler(startRotation.x, 0, startRotation.z);
+            startR = Quaternion.Euler(startRotation.eulerAngles.x, 0, startRotation.eulerAngles.z);
         } else {
-            startR = Quaternion.Euler(startRotation.x, 180, startRotation.z);
+            startR = Quaternion.Euler(startRotation.eulerAngles.x, 180, startRotation.eulerAngles.z);
         }
 
         do
@@ -250,18 +253,21 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         canTurn = false;
         bool frontActive = false;
         float speed = 300;
-        Quaternion finalQuaternion;
+        float finalAngle;
         if(direction == 1) {
-            // A full turn of 360 or -360 degrees; the sign sets the spin direction to match the
-            // side the last card left by.
-            finalQuaternion = Quaternion.Euler(0, 360f, 0);
+            // A full turn of -360 or 360 degrees; the sign sets the spin direction to match the
+            // side the last card left by. The turn is counted as an angle, since a rotation of
+            // 360 degrees is the start orientation again.
+            finalAngle = -360f;
         }
         else {
-            finalQuaternion = Quaternion.Euler(0, -360f, 0);
+            finalAngle = 360f;
         }
+        float angle = 0;
         do
         {
-            transform.rotation = Quaternion.RotateTowards(transform.rotation, finalQuaternion, Time.deltaTime * speed);
+            angle = Mathf.MoveTowards(angle, finalAngle, Time.deltaTime * speed);
+            transform.rotation = Quaternion.Euler(0, angle, 0);
             // Once the spin passes the edge-on quarter, the front is shown and the back is blacked
             // out, and the rest of the turn runs slower at 200.
             if(direction == -1 && Mathf.Abs(transform.rotation.eulerAngles.y) >= 270 || direction == 1 && Mathf.Abs(transform.rotation.eulerAngles.y) <= 90)
@@ -282,9 +288,9 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
                 }
             }
             yield return new WaitForFixedUpdate();
-        } while (transform.rotation != finalQuaternion);
+        } while (angle != finalAngle);
 
-        // Snapped to identity because the 360-degree target is the same orientation as 0.
+        // Snapped to identity because the 360-degree turn ends at the same orientation as 0.
         transform.rotation = Quaternion.Euler(0f, 0, 0);
         EnableInput();
         canTurn = true;
@@ -325,7 +331,8 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         cardBack.GetComponent<Image>().sprite = cardBackgroundSprite;
         backText.gameObject.SetActive(false);
         roleBoxBack.SetActive(false);
-        StartCoroutine(HideAnswers(lastDirection));
+        if (answerMove != null) StopCoroutine(answerMove);
+        answerMove = StartCoroutine(HideAnswers(lastDirection));
         cardBack.SetActive(true);
         roleBoxBack.SetActive(true);
         cardFront.SetActive(false);
@@ -470,7 +477,8 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
     void StopTween()
     {
-        // KillAll stops every DOTween tween in the game, not only this card's scale loop.
-        DOTween.KillAll();
+        // Stops this card's scale loop only, putting the card back at its size before the loop.
+        transform.DORewind();
+        transform.DOKill();
     }
 }

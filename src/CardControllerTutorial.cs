@@ -33,6 +33,7 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
     public float confirmSpeed = 4000f;
     public bool canTurn = true;
     private bool canConfirm = false;
+    private Coroutine answerMove;
     [HideInInspector]
     public int lastDirection;
 
@@ -82,6 +83,9 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
     {
         startPosition = transform.localPosition;
         startRotation = transform.rotation;
+        // A direction of 0 would stall MoveCardSlightly on a tap, so it falls back to the right.
+        if (lastDirection == 0)
+            lastDirection = 1;
 
         m_tutorialAmbient.start();
     }
@@ -94,6 +98,7 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
     {
 
         dragging = true;
+        if (!inputEnabled) return;
 
         
             // Horizontal drag is scaled by frame time and dragSpeed, then clamped to plus or minus
@@ -125,16 +130,18 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
                 int i = -1;
                 if (transform.localPosition.x > 0f) i = 1;
                 lastDirection = i;
-                // A new coroutine is started on every drag event, so several answer slides may run
-                // at the same time.
-                StartCoroutine(ShowAnswers(i));
+                // Each drag event stops the answer box's last coroutine, so only one slide runs at a
+                // time.
+                if (answerMove != null) StopCoroutine(answerMove);
+                answerMove = StartCoroutine(ShowAnswers(i));
             }
             else
             {
                 canConfirm = false;
                 // This hides the side recorded last, which may differ from the side the card is on
                 // now.
-                StartCoroutine(HideAnswers(lastDirection));
+                if (answerMove != null) StopCoroutine(answerMove);
+                answerMove = StartCoroutine(HideAnswers(lastDirection));
             }
         
     }
@@ -168,6 +175,7 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
                 // The tutorial ambience fades out as soon as the card flies away, before the
                 // confirm animation finishes.
                 m_tutorialAmbient.stop(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
+                m_tutorialAmbient.release();
                 StartCoroutine(ConfirmAnswer(lastDirection));
             }
             else
@@ -252,12 +260,12 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
         // The resting yaw depends on which face is showing: 0 for the front and 180 for the back.
         if (cardFront.activeInHierarchy)
         {
-            startR = Quaternion.Euler(startRotation.x, 0, startRotation.z);
+            startR = Quaternion.Euler(startRotation.eulerAngles.x, 0, startRotation.eulerAngles.z);
         }
         else
         {
 
-            startR = Quaternion.Euler(startRotation.x, 180, startRotation.z);
+            startR = Quaternion.Euler(startRotation.eulerAngles.x, 180, startRotation.eulerAngles.z);
         }
 
         
@@ -357,6 +365,7 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
     /// <returns></returns>
     private IEnumerator ConfirmAnswer( int dir)
     {
+        DisableInput();
         // The card flies off diagonally downward, to x = dir * xOff and y = -850; with dir 1 and
         // xOff 2000 that is (2000, -850).
         Vector3 targetPosition = new Vector3 (dir * xOff, -850, 0f);

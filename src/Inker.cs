@@ -268,8 +268,8 @@ public class Inker : MonoBehaviour
         string text = "";
         if (m_story.canContinue == true)
         {
-            // While choices are pending, the story is continued until it stops.
-            if (m_story.currentChoices.Count != 0)
+            // With no choice pending, the story is continued up to its next choices.
+            if (m_story.currentChoices.Count == 0)
                 text = m_story.ContinueMaximally();
             else
                 text = m_story.Continue();

@@ -77,7 +77,7 @@ public class RotateAgainTutorial : MonoBehaviour, IDragHandler, IPointerUpHandle
     {
 
         // The card rests at yaw 180, its back-facing pose.
-        Quaternion startR = Quaternion.Euler(startRotation.x, 180f, startRotation.z);
+        Quaternion startR = Quaternion.Euler(startRotation.eulerAngles.x, 180f, startRotation.eulerAngles.z);
 
 
         do

@@ -59,11 +59,32 @@ namespace DG.Tweening
         /// </summary>
         public static void KillAll() => tweens.Clear();
 
+        internal static void Kill(object target) => tweens.RemoveAll(tween => tween.target == target);
+
+        internal static void Rewind(object target)
+        {
+            foreach (Tween tween in tweens.FindAll(tween => tween.target == target))
+            {
+                tween.elapsed = 0;
+                tween.apply(0);
+            }
+        }
+
         public static bool IsTweening(object target) => tweens.Exists(tween => tween.target == target);
     }
 
     public static class ShortcutExtensions
     {
+        /// <summary>
+        /// Stops the target's running tweens where they stand.
+        /// </summary>
+        public static void DOKill(this Component target) => DOTween.Kill(target);
+
+        /// <summary>
+        /// Puts the target's running tweens back at their start.
+        /// </summary>
+        public static void DORewind(this Component target) => DOTween.Rewind(target);
+
         public static Tween DOScale(this Transform target, Vector3 endValue, float duration)
         {
             Vector3 start = target.localScale;

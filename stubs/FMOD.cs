@@ -1,5 +1,5 @@
 // Stand-in for the FMOD audio device (FMOD.Studio, FMODUnity): writes one line for each sound that
-// it would start, stop, play or change, so a run shows what the player would hear.
+// it would start, stop, release, play or change, so a run shows what the player would hear.
 using System;
 using UnityEngine;
 
@@ -20,6 +20,7 @@ namespace FMOD.Studio
 
         public void start() => Write("start " + path);
         public void stop(STOP_MODE mode) => Write("stop " + path);
+        public void release() => Write("release " + path);
         public void setParameterByName(string name, float value) => Write($"set {path} {name} = {value}");
 
         void Write(string line)

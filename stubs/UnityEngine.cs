@@ -14,7 +14,7 @@ namespace UnityEngine
     public static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
-        internal static readonly List<Routine> routines = new List<Routine>();
+        internal static readonly List<Coroutine> routines = new List<Coroutine>();
         internal static double time;
         internal static int frame;
         static bool loaded;
@@ -72,7 +72,7 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour behaviour in live.Where(b => b.gameObject.activeInHierarchy))
                 behaviour.Call("Update");
-            foreach (Routine routine in routines.ToArray())
+            foreach (Coroutine routine in routines.ToArray())
             {
                 if (routines.Contains(routine) && routine.frame < frame && routine.wakeAt <= time)
                     routine.Resume();
@@ -81,7 +81,10 @@ namespace UnityEngine
         }
     }
 
-    internal class Routine
+    /// <summary>
+    /// A running coroutine, as StartCoroutine hands it back to stop it by.
+    /// </summary>
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator body;
@@ -165,12 +168,15 @@ namespace UnityEngine
         /// <summary>
         /// Runs the body at once up to its first yield; the rest runs in later frames.
         /// </summary>
-        public void StartCoroutine(IEnumerator routine)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
-            Routine started = new Routine { owner = this, body = routine };
+            Coroutine started = new Coroutine { owner = this, body = routine };
             Engine.routines.Add(started);
             started.Resume();
+            return started;
         }
+
+        public void StopCoroutine(Coroutine routine) => Engine.routines.Remove(routine);
 
         public static void print(object message)
         {

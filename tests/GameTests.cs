@@ -10,14 +10,15 @@ using Xunit;
 
 public class GameTests
 {
-    // Three lines: a Null slot on the second, the same character on the third, a new location on it.
+    // Three knots: two lines and a Null slot on the second, the same character on the third, a new location on it.
     const string TagStory = @"-> one
 === one ===
 One #Hermit #Mountain #1 #1 #Null #event:/L1&event:/R1
 * [Right] -> two
 * [Left] -> two
 === two ===
-Two #Null #Mountain #Null #Null #Null #Null
+Two
+and more. #Null #Mountain #Null #Null #Null #Null
 * [Right] -> three
 * [Left] -> three
 === three ===
@@ -33,10 +34,17 @@ Three #Hermit #Village #Null #Null #Null #event:/L2&event:/R2
         return scene;
     }
 
-    static void Swiped(GameScene scene, int direction)
+    // Runs until the game settles, as RunUntilIdle does; true if the card in play showed its back on the way.
+    static bool Swiped(GameScene scene, int direction)
     {
         scene.Swipe(direction);
-        scene.RunUntilIdle();
+        bool backShown = false;
+        for (int i = 0; i < 500 && Engine.Busy; i++)
+        {
+            Engine.Frame(GameScene.Step);
+            backShown |= scene.Current.back.activeInHierarchy;
+        }
+        return backShown;
     }
 
     static void Tapped(GameScene scene)
@@ -95,12 +103,13 @@ Three #Hermit #Village #Null #Null #Null #event:/L2&event:/R2
     {
         GameScene scene = Started();
 
-        Swiped(scene, 1);
+        // Each new card is dealt face down and turns over.
+        Assert.True(Swiped(scene, 1));
         Assert.StartsWith("A wanderer climbs up behind you.", scene.inker.storyText.text);
         AssertFront(scene, "Wanderer");
         Assert.True(new Vector3(0, 0, 0) == scene.card.transform.localPosition);
 
-        Swiped(scene, -1);
+        Assert.True(Swiped(scene, -1));
         Assert.StartsWith("In the valley a merchant", scene.inker.storyText.text);
         AssertFront(scene, "Merchant");
         Assert.Contains("backgroundView/Village", UIView.Visible);
@@ -120,6 +129,21 @@ Three #Hermit #Village #Null #Null #Null #event:/L2&event:/R2
         Assert.True(Quaternion.identity == scene.card.transform.rotation);
         Assert.Equal(before, scene.inker.storyText.text);
         Assert.False(scene.cardParts.rightAnswer.activeSelf);
+
+        // Out past the dead zone and back inside it in one gesture, on either card: the answer
+        // slides out and back, and the game settles.
+        foreach (Func<GameScene> make in new Func<GameScene>[] { () => Started(), () => new GameScene(GameScene.ShippedStory) })
+        {
+            scene = make();
+            scene.Press();
+            for (int i = 0; i < 8; i++)
+                scene.Drag(i < 5 ? 20 : -20, 0);
+            scene.Release();
+            scene.RunUntilIdle();
+            Assert.False(Engine.Busy);
+            Assert.True(new Vector3(0, 190, 0) == ((RectTransform)scene.Current.answerBox.transform).anchoredPosition3D);
+            Assert.False(scene.Current.rightAnswer.activeSelf);
+        }
     }
 
     [Fact]
@@ -189,6 +213,7 @@ Three #Hermit #Village #Null #Null #Null #event:/L2&event:/R2
         Tapped(scene);
 
         Swiped(scene, 1);
+        Assert.Equal("Two\nand more.\n", scene.inker.storyText.text);
         Assert.Equal("Hermit", scene.inker.currentChar);
         Assert.Equal("Hermit", scene.cardParts.title.text);
         Assert.Equal("event:/L1", scene.inker.swipeLeft);
