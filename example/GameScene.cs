@@ -219,11 +219,15 @@ public class GameScene
     }
 
     /// <summary>
-    /// Runs frames until no coroutine is running, tweens aside, for at most 10 s of game time.
+    /// Runs frames until no coroutine is running, tweens aside, for at most 10 s of game time,
+    /// calling afterFrame after each.
     /// </summary>
-    public void RunUntilIdle()
+    public void RunUntilIdle(Action afterFrame = null)
     {
         for (float time = 0; time < 10 && (time == 0 || Engine.Busy); time += Step)
+        {
             Engine.Frame(Step);
+            afterFrame?.Invoke();
+        }
     }
 }

@@ -105,13 +105,10 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
                 dir = 1 ;
             }
             lastDirection = dir;
-            // Each drag event stops the answer box's last coroutine, so only one moves it at a time.
-            if (answerMove != null) StopCoroutine(answerMove);
-            answerMove = StartCoroutine(ShowAnswers(dir));
+            MoveAnswerBox(ShowAnswers(dir));
         } else {
             canConfirm = false;
-            if (answerMove != null) StopCoroutine(answerMove);
-            answerMove = StartCoroutine(HideAnswers(lastDirection));
+            MoveAnswerBox(HideAnswers(lastDirection));
         }
     }
 
@@ -247,6 +244,15 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
     }
 
+    /// <summary>
+    /// Starts a move of the answer box after stopping the last one, so only one moves it at a time.
+    /// </summary>
+    void MoveAnswerBox(IEnumerator move)
+    {
+        if (answerMove != null) StopCoroutine(answerMove);
+        answerMove = StartCoroutine(move);
+    }
+
     IEnumerator SpawnRotation(int direction)
     {
         DisableInput();
@@ -331,8 +337,7 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         cardBack.GetComponent<Image>().sprite = cardBackgroundSprite;
         backText.gameObject.SetActive(false);
         roleBoxBack.SetActive(false);
-        if (answerMove != null) StopCoroutine(answerMove);
-        answerMove = StartCoroutine(HideAnswers(lastDirection));
+        MoveAnswerBox(HideAnswers(lastDirection));
         cardBack.SetActive(true);
         roleBoxBack.SetActive(true);
         cardFront.SetActive(false);

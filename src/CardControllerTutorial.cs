@@ -130,18 +130,14 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
                 int i = -1;
                 if (transform.localPosition.x > 0f) i = 1;
                 lastDirection = i;
-                // Each drag event stops the answer box's last coroutine, so only one slide runs at a
-                // time.
-                if (answerMove != null) StopCoroutine(answerMove);
-                answerMove = StartCoroutine(ShowAnswers(i));
+                MoveAnswerBox(ShowAnswers(i));
             }
             else
             {
                 canConfirm = false;
                 // This hides the side recorded last, which may differ from the side the card is on
                 // now.
-                if (answerMove != null) StopCoroutine(answerMove);
-                answerMove = StartCoroutine(HideAnswers(lastDirection));
+                MoveAnswerBox(HideAnswers(lastDirection));
             }
         
     }
@@ -307,6 +303,15 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
         } while (answerBox.GetComponent<RectTransform>().anchoredPosition3D != answerStartPosition);
         
         yield return null;
+    }
+
+    /// <summary>
+    /// Starts a move of the answer box after stopping the last one, so only one moves it at a time.
+    /// </summary>
+    private void MoveAnswerBox(IEnumerator move)
+    {
+        if (answerMove != null) StopCoroutine(answerMove);
+        answerMove = StartCoroutine(move);
     }
 
     /// <summary>

@@ -34,16 +34,12 @@ Three #Hermit #Village #Null #Null #Null #event:/L2&event:/R2
         return scene;
     }
 
-    // Runs until the game settles, as RunUntilIdle does; true if the card in play showed its back on the way.
+    // Runs until the game settles; true if the card in play showed its back on the way.
     static bool Swiped(GameScene scene, int direction)
     {
         scene.Swipe(direction);
         bool backShown = false;
-        for (int i = 0; i < 500 && Engine.Busy; i++)
-        {
-            Engine.Frame(GameScene.Step);
-            backShown |= scene.Current.back.activeInHierarchy;
-        }
+        scene.RunUntilIdle(() => backShown |= scene.Current.back.activeInHierarchy);
         return backShown;
     }
 
