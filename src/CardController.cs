@@ -169,7 +169,6 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         }
 
         Vector3 answerBoxPosition = answerBox.GetComponent<RectTransform>().anchoredPosition3D;
-        Quaternion answerBoxRotation = answerBox.transform.rotation;
         do
         {
             answerBox.GetComponent<RectTransform>().anchoredPosition3D = answerBoxPosition;
@@ -287,9 +286,8 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
                     roleBoxBack.SetActive(false);
                     frontActive = true;
                     cardBack.GetComponent<Image>().sprite = null;
-                    backText.gameObject.SetActive(true);
-                    var col = Color.black;
-                    cardBack.GetComponent<Image>().color = col;
+                    backText.SetActive(true);
+                    cardBack.GetComponent<Image>().color = Color.black;
                     speed = 200;
                 }
             }
@@ -332,10 +330,9 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         if(lastDirection == 0) {
             lastDirection = 1;
         }
-        var col = Color.white;
-        cardBack.GetComponent<Image>().color = col;
+        cardBack.GetComponent<Image>().color = Color.white;
         cardBack.GetComponent<Image>().sprite = cardBackgroundSprite;
-        backText.gameObject.SetActive(false);
+        backText.SetActive(false);
         roleBoxBack.SetActive(false);
         MoveAnswerBox(HideAnswers(lastDirection));
         cardBack.SetActive(true);

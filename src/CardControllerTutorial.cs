@@ -211,7 +211,6 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
         else
             leftAnswer.SetActive(true);
         Vector3 rectPos = answerBox.GetComponent<RectTransform>().anchoredPosition3D;
-        Quaternion rot = answerBox.transform.rotation;
 
         do
         {
@@ -454,9 +453,8 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
             {
                 
                 transform.rotation = Quaternion.RotateTowards(transform.rotation, finalQuaternion, Time.deltaTime * speed);
-                // The single & is a non-short-circuit AND and acts the same as && here;
-                // front-to-back swaps the faces once, when the yaw passes 270.
-                if (Mathf.Abs(transform.rotation.eulerAngles.y) <= 270f & frontActive)
+                // Front-to-back swaps the faces once, when the yaw passes 270.
+                if (Mathf.Abs(transform.rotation.eulerAngles.y) <= 270f && frontActive)
                 {
                     cardFront.SetActive(false);
                     roleBox.SetActive(false);

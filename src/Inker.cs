@@ -266,7 +266,7 @@ public class Inker : MonoBehaviour
     private string LoadStoryChunk()
     {
         string text = "";
-        if (m_story.canContinue == true)
+        if (m_story.canContinue)
         {
             // With no choice pending, the story is continued up to its next choices.
             if (m_story.currentChoices.Count == 0)
