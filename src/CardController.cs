@@ -295,7 +295,7 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         } while (angle != finalAngle);
 
         // Snapped to identity because the 360-degree turn ends at the same orientation as 0.
-        transform.rotation = Quaternion.Euler(0f, 0, 0);
+        transform.rotation = Quaternion.identity;
         EnableInput();
         canTurn = true;
 
@@ -388,7 +388,7 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         } else {
             frontActive = false;
             speed = 300;
-            var finalQuaternion = Quaternion.Euler(0, 0f, 0);
+            var finalQuaternion = Quaternion.identity;
                 do
                 {
                     transform.rotation = Quaternion.RotateTowards(transform.rotation, finalQuaternion, Time.deltaTime * speed);
@@ -405,7 +405,7 @@ public class CardController : MonoBehaviour, IPointerDownHandler, IPointerUpHand
                     yield return new WaitForFixedUpdate();
                 } while (transform.rotation != finalQuaternion);
 
-        transform.rotation = Quaternion.Euler(0f, 0, 0);
+        transform.rotation = Quaternion.identity;
         ghostClicker.SetActive(false);
         }
 

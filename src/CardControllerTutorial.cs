@@ -356,7 +356,7 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
 
         } while (transform.rotation != finalQuaternion);
         // The rotation is snapped to identity so that later yaw checks start from 0.
-        transform.rotation = Quaternion.Euler(0, 0, 0);
+        transform.rotation = Quaternion.identity;
         EnableInput();
         canTurn = true;
         yield return null;
@@ -477,7 +477,7 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
 
             float speed = 300f;
 
-            Quaternion finalQuaternion = Quaternion.Euler(0, 0, 0);
+            Quaternion finalQuaternion = Quaternion.identity;
 
             do
             {
@@ -496,7 +496,7 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
                 yield return new WaitForFixedUpdate();
 
             } while (transform.rotation != finalQuaternion);
-            transform.rotation = Quaternion.Euler(0, 0, 0);
+            transform.rotation = Quaternion.identity;
             ghostClicker.SetActive(false);
         }
         EnableInput();
