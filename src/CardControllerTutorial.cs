@@ -127,10 +127,10 @@ public class CardControllerTutorial : MonoBehaviour, IDragHandler, IPointerUpHan
             if (Mathf.Abs(transform.localPosition.x) > deadZone)
             {
                 canConfirm = true;
-                int i = -1;
-                if (transform.localPosition.x > 0f) i = 1;
-                lastDirection = i;
-                MoveAnswerBox(ShowAnswers(i));
+                int dir = -1;
+                if (transform.localPosition.x > 0f) dir = 1;
+                lastDirection = dir;
+                MoveAnswerBox(ShowAnswers(dir));
             }
             else
             {

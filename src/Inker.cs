@@ -231,10 +231,10 @@ public class Inker : MonoBehaviour
         {
             // The swipe sound slot holds "left&right"; the text must contain an '&' or reading
             // index 1 throws.
-            string[] tagsTemp = m_story.currentTags[5].Split('&');
+            string[] swipeSounds = m_story.currentTags[5].Split('&');
 
-            swipeLeft = tagsTemp[0];
-            swipeRight = tagsTemp[1];
+            swipeLeft = swipeSounds[0];
+            swipeRight = swipeSounds[1];
 
         }
     }
